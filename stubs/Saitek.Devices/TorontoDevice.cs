@@ -11,7 +11,7 @@ namespace Saitek.Devices
     public class TorontoDevice
     {
         /// <summary>
-        /// Interface GUID of the devices handled by this class.
+        /// Interface GUID of the devices handled by this class; an arbitrary one for the simulation.
         /// </summary>
         public static readonly Guid InterfaceGuid = new Guid("5a5b16a8-4dc6-4c2c-8a4b-1d3f6e0f9b21");
 
