@@ -105,8 +105,10 @@ namespace Rat9BatteryCharge
             this.InitializeComponent();
 
             this.m_notifyIcon = new System.Windows.Forms.NotifyIcon();
-            Stream iconStream = Application.GetResourceStream(this.m_batteryIconUri).Stream;
-            this.m_notifyIcon.Icon = new Icon(iconStream);
+            using (Stream iconStream = Application.GetResourceStream(this.m_batteryIconUri).Stream)
+            {
+                this.m_notifyIcon.Icon = new Icon(iconStream);
+            }
             this.m_notifyIcon.MouseClick += new System.Windows.Forms.MouseEventHandler(this.Event_NotifyIcon_MouseClick);
             
             //Add an event handler for MouseLeftButtonUp event. 

@@ -77,7 +77,7 @@ namespace Saitek.Battery
             }
             else
             {
-                if (m_readThread.ThreadState == System.Threading.ThreadState.Stopped)
+                if ((m_readThread.ThreadState == System.Threading.ThreadState.Stopped) || (m_readThreadRun == false))
                 {
                     startThread = true;
                 }
@@ -117,7 +117,7 @@ namespace Saitek.Battery
             {
                 m_readThreadRun = false;
             }
-            while (m_readThreadRun == true)
+            while ((m_readThreadRun == true) && (m_readThread == Thread.CurrentThread))
             {
                 battery = m_batteryDevice.GetBatteryChargeLevel();
 
