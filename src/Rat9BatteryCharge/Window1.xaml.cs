@@ -86,7 +86,7 @@ namespace Rat9BatteryCharge
         /// <summary>
         /// Stores the opacity value.
         /// </summary>
-        private double _opacity = 1.0;
+        private double m_opacity = 1.0;
 
         #endregion
 
@@ -146,7 +146,7 @@ namespace Rat9BatteryCharge
             Properties.Settings.Default.PosX = this.Left;
             Properties.Settings.Default.PosY = this.Top;
             Properties.Settings.Default.Minimised = !this.IsVisible;
-            Properties.Settings.Default.Opacity = this.m_opacity;
+            Properties.Settings.Default.Opacity = this.OpacityLevel;
             Properties.Settings.Default.Save();
         }
 
@@ -182,7 +182,7 @@ namespace Rat9BatteryCharge
 
             this.UpdateBatteryCapacityDisplay(0);
 
-            this.m_opacity = Properties.Settings.Default.Opacity;
+            this.OpacityLevel = Properties.Settings.Default.Opacity;
 
             this.ShowInTaskbar = false;
         }
@@ -391,7 +391,7 @@ namespace Rat9BatteryCharge
 
             if (double.TryParse((string)menuItem.Tag, out value))
             {
-                this.m_opacity = value;
+                this.OpacityLevel = value;
                 this.FadeOutAnim();
             }
 
@@ -451,7 +451,7 @@ namespace Rat9BatteryCharge
         private void FadeOutAnim()
         {
             // Create the fade out animation for the opacity property
-            DoubleAnimation fadeIn = new DoubleAnimation(this.m_opacity, new Duration(TimeSpan.FromMilliseconds(400)));
+            DoubleAnimation fadeIn = new DoubleAnimation(this.OpacityLevel, new Duration(TimeSpan.FromMilliseconds(400)));
 
             Storyboard.SetTarget(fadeIn, this);
             Storyboard.SetTargetProperty(fadeIn, new PropertyPath(FrameworkElement.OpacityProperty));
@@ -483,17 +483,17 @@ namespace Rat9BatteryCharge
         /// <summary>
         /// Gets or sets the windows opacity level.
         /// </summary>
-        private double m_opacity
+        private double OpacityLevel
         {
             get
             {
-                return this._opacity;
+                return this.m_opacity;
             }
 
             set
             {
-                this._opacity = value;
-                this.Opacity = this._opacity;
+                this.m_opacity = value;
+                this.Opacity = this.m_opacity;
             }
         }
         #endregion
