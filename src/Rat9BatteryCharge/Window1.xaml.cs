@@ -404,7 +404,7 @@ namespace Rat9BatteryCharge
         /// <param name="e">Arguments from the event.</param>
         private void Event_MouseEnter(object sender, MouseEventArgs e)
         {
-            this.FadeInAmin();
+            this.FadeInAnim();
         }
 
         /// <summary>
@@ -431,7 +431,7 @@ namespace Rat9BatteryCharge
         /// <summary>
         /// Fades the window in.
         /// </summary>
-        private void FadeInAmin()
+        private void FadeInAnim()
         {
             // Create the fade in animation for the opacity property
             DoubleAnimation fadeIn = new DoubleAnimation(1.0, new Duration(TimeSpan.FromMilliseconds(400)));
@@ -451,14 +451,14 @@ namespace Rat9BatteryCharge
         private void FadeOutAnim()
         {
             // Create the fade out animation for the opacity property
-            DoubleAnimation fadeIn = new DoubleAnimation(this.OpacityLevel, new Duration(TimeSpan.FromMilliseconds(400)));
+            DoubleAnimation fadeOut = new DoubleAnimation(this.OpacityLevel, new Duration(TimeSpan.FromMilliseconds(400)));
 
-            Storyboard.SetTarget(fadeIn, this);
-            Storyboard.SetTargetProperty(fadeIn, new PropertyPath(FrameworkElement.OpacityProperty));
+            Storyboard.SetTarget(fadeOut, this);
+            Storyboard.SetTargetProperty(fadeOut, new PropertyPath(FrameworkElement.OpacityProperty));
 
             // Start the storyboard going
             Storyboard storyboard = new Storyboard();
-            storyboard.Children.Add(fadeIn);
+            storyboard.Children.Add(fadeOut);
             storyboard.Begin();
         }
         
