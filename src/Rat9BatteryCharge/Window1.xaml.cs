@@ -66,7 +66,7 @@ namespace Rat9BatteryCharge
         /// <summary>
         /// Supported device list
         /// </summary>
-        private Guid[] m_supportedAlises = { new Guid(RAT9), new Guid(RAT9_6400), new Guid(RAT9_6400_GalraZo) };
+        private Guid[] m_supportedAliases = { new Guid(RAT9), new Guid(RAT9_6400), new Guid(RAT9_6400_GalraZo) };
 
         /// <summary>
         /// Store a value indicating whether the battery is low.
@@ -256,7 +256,7 @@ namespace Rat9BatteryCharge
 
             Guid alias = TorontoDevice.GetAlias(e.Device.LinkName);
 
-            if (m_supportedAlises.Contains(alias) == false)
+            if (m_supportedAliases.Contains(alias) == false)
             {
                 return;
             }
@@ -266,7 +266,7 @@ namespace Rat9BatteryCharge
             this.UpdateBatteryCapacityDisplay(this.m_device.GetBatteryChargeLevel());
 
             this.m_battery = new ReadBatteryCapacity(this.m_device, PollInterval);
-            this.m_battery.BatteryCapaciyChanged += new EventHandler<BatteryCapacityEventArgs>(BatteryCapaciyChanged);
+            this.m_battery.BatteryCapacityChanged += new EventHandler<BatteryCapacityEventArgs>(BatteryCapacityChanged);
             this.m_battery.Start();
         }
 
@@ -275,7 +275,7 @@ namespace Rat9BatteryCharge
         /// </summary>
         /// <param name="sender">battery capacity change event sender.</param>
         /// <param name="e">Event arguments.</param>
-        private void BatteryCapaciyChanged(object sender, BatteryCapacityEventArgs e)
+        private void BatteryCapacityChanged(object sender, BatteryCapacityEventArgs e)
         {
             this.UpdateBatteryCapacityDisplay(e.Value);
         }

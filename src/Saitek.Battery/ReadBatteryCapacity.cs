@@ -14,12 +14,12 @@ namespace Saitek.Battery
         /// <summary>
         /// Battery capacity control code.
         /// </summary>
-        const uint BatteryIoctal = 0xBA;
+        const uint BatteryIoctl = 0xBA;
 
         /// <summary>
         /// Event used to signal the current battery capacity.
         /// </summary>
-        public event EventHandler<BatteryCapacityEventArgs> BatteryCapaciyChanged;
+        public event EventHandler<BatteryCapacityEventArgs> BatteryCapacityChanged;
 
         /// <summary>
         /// Control used for thread safe functions. 
@@ -147,9 +147,9 @@ namespace Saitek.Battery
             else
             {
                 //Raise the event, there is somebody listening.
-                if (BatteryCapaciyChanged != null)
+                if (BatteryCapacityChanged != null)
                 {
-                    BatteryCapaciyChanged(this, new BatteryCapacityEventArgs(value));
+                    BatteryCapacityChanged(this, new BatteryCapacityEventArgs(value));
                 }               
             }
         }

@@ -67,12 +67,12 @@ namespace Saitek.Helpers
             {
                 MakeThreadSafeCallback = new MakeThreadSafeDelegate(MakeThreadSafe);
             }
-            Dispatcher threadSaftey = this.DispatcherObject.Dispatcher;
+            Dispatcher threadSafety = this.DispatcherObject.Dispatcher;
 
             //Check if we should use the remote thread.
-            if (threadSaftey.CheckAccess() == false)
+            if (threadSafety.CheckAccess() == false)
             {
-                threadSaftey.Invoke(this.MakeThreadSafeCallback, sender, args);
+                threadSafety.Invoke(this.MakeThreadSafeCallback, sender, args);
             }
             else
             {
@@ -90,12 +90,12 @@ namespace Saitek.Helpers
             {
                 this.MakeThreadSafeCallbackNoArgs = new MakeThreadSafeDelegateNoArgs(this.MakeThreadSafe);
             }
-            Dispatcher threadSaftey = this.DispatcherObject.Dispatcher;
+            Dispatcher threadSafety = this.DispatcherObject.Dispatcher;
 
             //Check if we should use the remote thread.
-            if (threadSaftey.CheckAccess() == false)
+            if (threadSafety.CheckAccess() == false)
             {
-                threadSaftey.Invoke(this.MakeThreadSafeCallbackNoArgs, sender);
+                threadSafety.Invoke(this.MakeThreadSafeCallbackNoArgs, sender);
             }
             else
             {
